@@ -70,9 +70,9 @@ namespace ElraBex.Helper
                 }
                 else if(subKeys.Length > 2)
                 {
-                    // A root name that appears more than once is removed everywhere and the
-                    // remaining pieces are joined with no separator.
-                    return (StringHelper.Join(subKeys[1..], "").Trim('\\'), regKey);
+                    // A root name that appears more than once splits the key into more pieces;
+                    // the pieces after the first are joined with the root name again.
+                    return (StringHelper.Join(subKeys[1..], rootKey).Trim('\\'), regKey);
                 }
             }
             // A key with no root name is read as a subkey of HKEY_LOCAL_MACHINE.

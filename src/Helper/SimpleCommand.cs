@@ -25,10 +25,9 @@ public class SimpleCommand :
     /// </summary>
     public event EventHandler CanExecuteChanged
     {
-        // Subscribing to this event throws, so the command cannot be bound where the framework
-        // attaches to CanExecuteChanged.
-        add => throw new NotSupportedException();
-        remove => throw new NotSupportedException();
+        // CanExecute is always true, so the event is never raised and subscribing does nothing.
+        add { }
+        remove { }
     }
 
     /// <summary>

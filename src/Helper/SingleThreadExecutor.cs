@@ -28,8 +28,9 @@ public sealed class SingleThreadExecutor : TaskScheduler, IDisposable
     public SingleThreadExecutor(CancellationToken cancellationToken)
     {
         CancellationToken = cancellationToken;
-        // The thread starts in the constructor; tasks queued before it sets the executing flag are
-        // dropped by QueueTask.
+        // The flag is set before the thread starts, so a task queued right after construction is
+        // kept; only an executor whose loop has ended refuses tasks.
+        _isExecuting = true;
         ExecutorThread = new Thread(RunOnCurrentThread)
         {
             Name = $"Single Thread Executor {Guid.NewGuid()}"
@@ -101,9 +102,7 @@ public sealed class SingleThreadExecutor : TaskScheduler, IDisposable
 
     private void RunOnCurrentThread()
     {
-        // This flag gates QueueTask and inline execution; it is false before the loop starts and
-        // after it ends.
-        _isExecuting = true;
+        // The flag gates QueueTask and inline execution; it is cleared when the loop ends.
         try
         {
             // Ends when the token is canceled (throws) or after Dispose completes adding and the
