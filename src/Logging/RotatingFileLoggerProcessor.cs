@@ -32,12 +32,15 @@ namespace ElraBex.Logging
             lock (_writeLock)
             {
                 var file = new FileInfo(path);
-                if (file.Exists && file.Length + Encoding.UTF8.GetByteCount(line) > maxFileSize)
+                if (!file.Exists)
+                {
+                    file.Directory.Create();
+                }
+                else if (file.Length + Encoding.UTF8.GetByteCount(line) > maxFileSize)
                 {
                     Rotate(path, maxFiles);
                 }
 
-                Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.AppendAllText(path, line);
             }
         }
