@@ -6,9 +6,10 @@ using Karambolo.Extensions.Logging.File;
 namespace ElraBex.Logging
 {
     /// <summary>
-    /// Appends each entry to BasePath/Path, a relative BasePath being taken from the app's folder. When the next entry would take the file past MaxFileSize (the
-    /// file's, else the provider's), the files rotate: app.log becomes app.1.log, each older one moves up by
-    /// one, and the one that would pass MaxFiles is deleted.
+    /// Appends each entry to BasePath/Path, a relative BasePath being taken from the app's folder. When
+    /// the next entry would take the file past MaxFileSize (the file's, else the provider's), the files
+    /// rotate: app.log becomes app.1.log, each older one moves up by one, and the one that would pass
+    /// MaxFiles is deleted.
     /// </summary>
     public class RotatingFileLoggerProcessor : IFileLoggerProcessor
     {
