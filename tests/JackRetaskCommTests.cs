@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using ElraBex.JackRetask;
 using Windows.Media.Devices;
@@ -37,6 +38,33 @@ public sealed class JackRetaskCommTests : IDisposable
         // The device refuses a type that its bitmap does not list.
         await jack.SetJackTypeAsync(eAudioJackType.eACX_Micin);
         Assert.Equal(eAudioJackType.eACX_Headset, await jack.GetJackTypeAsync());
+    }
+
+    [Fact]
+    public void TheDeviceSearch_DoesNotHangAThreadWithASynchronizationContext()
+    {
+        _device.Connect();
+        JackRetaskComm jack = null;
+        var uiThread = new Thread(() =>
+        {
+            SynchronizationContext.SetSynchronizationContext(new UiThreadContext());
+            jack = new JackRetaskComm();
+        }) { IsBackground = true };
+
+        uiThread.Start();
+
+        Assert.True(uiThread.Join(TimeSpan.FromSeconds(10)));
+        Assert.True(jack.IsAvailable);
+    }
+
+    /// <summary>
+    /// A UI thread's context: work posted to it waits for that thread, which is blocked in the test, so it never runs.
+    /// </summary>
+    private sealed class UiThreadContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state)
+        {
+        }
     }
 
     [Fact]

@@ -41,11 +41,17 @@ namespace ElraBex.Helper
             lock (_suppressLock)
             {
                 _suppressOnCollectionChanged = true;
-                foreach (var num in list)
+                try
                 {
-                    base.Add(num);
+                    foreach (var num in list)
+                    {
+                        base.Add(num);
+                    }
                 }
-                _suppressOnCollectionChanged = false;
+                finally
+                {
+                    _suppressOnCollectionChanged = false;
+                }
             }
             // Raised after the lock even when the list was empty.
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
@@ -58,13 +64,19 @@ namespace ElraBex.Helper
             lock (_suppressLock)
             {
                 _suppressOnCollectionChanged = true;
-                // Clear's own Reset is suppressed too, leaving only the final one.
-                Clear();
-                foreach (var num in list)
+                try
                 {
-                    base.Add(num);
+                    // Clear's own Reset is suppressed too, leaving only the final one.
+                    Clear();
+                    foreach (var num in list)
+                    {
+                        base.Add(num);
+                    }
                 }
-                _suppressOnCollectionChanged = false;
+                finally
+                {
+                    _suppressOnCollectionChanged = false;
+                }
             }
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }

@@ -157,9 +157,8 @@ namespace ElraBex.Helper
 
         public override bool Equals(object obj)
         {
-            // Only the subkey path is compared, so the same path under two different roots counts
-            // as equal.
-            return obj is RegistryDataStoreEntry reg && SubKeyPath.Equals(reg.SubKeyPath);
+            // The same subkey path under two different roots is a different key.
+            return obj is RegistryDataStoreEntry reg && SubKeyPath.Equals(reg.SubKeyPath) && Equals(RootKey, reg.RootKey);
         }
 
         public override int GetHashCode()

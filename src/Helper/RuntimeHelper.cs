@@ -154,7 +154,8 @@ public static class RuntimeHelper
         var watch = new Stopwatch();
         watch.Start();
 
-        while (!condition() && watch.ElapsedMilliseconds < timeoutMs)
+        bool met;
+        while (!(met = condition()) && watch.ElapsedMilliseconds < timeoutMs)
         {
             // Run this action each iteration
             runWhileWaiting?.Invoke(watch);
@@ -163,9 +164,8 @@ public static class RuntimeHelper
             System.Threading.Tasks.Task.Delay(sleepMsPerIteration).Wait();
         }
 
-        // Success is judged by elapsed time, not by the condition, so a condition met just after
-        // the timeout still returns false.
-        return watch.ElapsedMilliseconds < timeoutMs;
+        // Success is judged by the last evaluation of the condition, not by elapsed time.
+        return met;
     }
 
     /// <summary>

@@ -143,7 +143,7 @@ public sealed class SingleThreadExecutor : TaskScheduler, IDisposable
         try
         {
             // Tasks rejected here are never run, so their Task objects never complete.
-            if (TaskQueue.IsCompleted || !_isExecuting)
+            if (TaskQueue.IsAddingCompleted || !_isExecuting)
             {
                 return;
             }

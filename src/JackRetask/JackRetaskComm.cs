@@ -68,8 +68,9 @@ namespace ElraBex.JackRetask
             {
                 LogHelper.Logger.LogInformation("Locating Zentrix device...");
                 // Single() throws unless exactly one device matches, and the catch turns that into
-                // null. .Result blocks until the search ends.
-                var ret = GetDevices().Result.Single().Id;
+                // null. .Result blocks until the search ends; it runs on the thread pool, so it does
+                // not wait for the blocked caller's synchronization context.
+                var ret = Task.Run(GetDevices).Result.Single().Id;
                 LogHelper.Logger.LogInformation("Found Zentrix device... {id}", ret);
                 return ret;
             }

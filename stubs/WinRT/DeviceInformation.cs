@@ -17,14 +17,14 @@ public sealed class DeviceInformation
     public string Id { get; }
 
     /// <summary>
-    /// The present devices whose interface class the filter names.
+    /// The present devices whose interface class the filter names. As on Windows, the search ends on
+    /// another thread.
     /// </summary>
     public static Task<DeviceInformationCollection> FindAllAsync(string aqsFilter)
     {
-        var devices = SimulatedAudioDevice.PresentDevices
+        return Task.Run(() => new DeviceInformationCollection(SimulatedAudioDevice.PresentDevices
             .Where(device => aqsFilter.Contains(device.InterfaceClassGuid, System.StringComparison.OrdinalIgnoreCase))
-            .Select(device => new DeviceInformation(device.Id));
-        return Task.FromResult(new DeviceInformationCollection(devices.ToList()));
+            .Select(device => new DeviceInformation(device.Id)).ToList()));
     }
 }
 
