@@ -22,9 +22,10 @@ public sealed class DeviceInformation
     /// </summary>
     public static Task<DeviceInformationCollection> FindAllAsync(string aqsFilter)
     {
-        return Task.Run(() => new DeviceInformationCollection(SimulatedAudioDevice.PresentDevices
+        var devices = SimulatedAudioDevice.PresentDevices
             .Where(device => aqsFilter.Contains(device.InterfaceClassGuid, System.StringComparison.OrdinalIgnoreCase))
-            .Select(device => new DeviceInformation(device.Id)).ToList()));
+            .Select(device => new DeviceInformation(device.Id));
+        return Task.Run(() => new DeviceInformationCollection(devices.ToList()));
     }
 }
 
