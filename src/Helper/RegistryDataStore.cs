@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.Security.AccessControl;
-using System.Security.Cryptography;
 
 namespace ElraBex.Helper
 {

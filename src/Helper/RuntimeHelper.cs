@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using Windows.Storage;
 using System.Collections.ObjectModel;
-using ElraBex.Interfaces;
 
 namespace ElraBex.Helper;
 

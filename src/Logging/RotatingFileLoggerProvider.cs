@@ -1,4 +1,3 @@
-using ElraBex.Helper;
 using Karambolo.Extensions.Logging.File;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;

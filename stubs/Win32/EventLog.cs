@@ -1,6 +1,5 @@
 // Stand-in for the Windows event log (System.Diagnostics.EventLog), which these machines lack: an entry
 // is written as one line to standard error.
-using System;
 
 namespace System.Diagnostics;
 

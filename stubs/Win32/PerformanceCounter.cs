@@ -1,6 +1,5 @@
 // Stand-in for Windows performance counters (System.Diagnostics.PerformanceCounter), which these machines
 // lack: only the private working set of a process, read from the process itself.
-using System;
 using System.Linq;
 
 namespace System.Diagnostics;

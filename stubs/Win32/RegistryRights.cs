@@ -1,6 +1,5 @@
 // Stand-in for the access rights of a registry key (System.Security.AccessControl.RegistryRights), which
 // come with the Windows registry that these machines lack.
-using System;
 
 namespace System.Security.AccessControl;
 

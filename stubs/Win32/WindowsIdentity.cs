@@ -1,6 +1,5 @@
 // Stand-in for Windows accounts (System.Security.Principal.WindowsIdentity and WindowsPrincipal), which
 // these machines lack: the Administrator role is held when the process runs with root rights.
-using System;
 
 namespace System.Security.Principal;
 
