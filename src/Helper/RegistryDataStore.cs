@@ -26,9 +26,9 @@ namespace ElraBex.Helper
         }
         public IDataStoreEntry CreateKey(string key, bool write = false)
         {
-            var keyRoot = ParseKey(key);
-            var fullSubKeyPath = keyRoot.subKey;
-            var root = keyRoot.rootKey;
+            var parsedKey = ParseKey(key);
+            var fullSubKeyPath = parsedKey.subKey;
+            var root = parsedKey.rootKey;
             // Creates the key if it is absent, or opens it if it exists, so both paths return an
             // entry.
             var subKey = root.CreateSubKey(fullSubKeyPath, write);
@@ -36,42 +36,42 @@ namespace ElraBex.Helper
         }
         public IDataStoreEntry OpenKey(string key, bool write = false)
         {
-            var keyRoot = ParseKey(key);
-            var full_subKeyPath = keyRoot.subKey;
-            var root = keyRoot.rootKey;
+            var parsedKey = ParseKey(key);
+            var fullSubKeyPath = parsedKey.subKey;
+            var root = parsedKey.rootKey;
             // When writing, the handle gets exactly QueryValues and SetValue rights; it does not
             // get the right to create subkeys.
-            var axsRights = RegistryRights.QueryValues | RegistryRights.SetValue;
+            var accessRights = RegistryRights.QueryValues | RegistryRights.SetValue;
             RegistryKey subKey;
             if (write)
             {
-                subKey = root.OpenSubKey(full_subKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree, axsRights);
+                subKey = root.OpenSubKey(fullSubKeyPath, RegistryKeyPermissionCheck.ReadWriteSubTree, accessRights);
             }
             else
             {
-                subKey = root.OpenSubKey(full_subKeyPath);
+                subKey = root.OpenSubKey(fullSubKeyPath);
             }
 
             // Returns null rather than throwing when the key does not exist.
-            return subKey == null ? null : new RegistryDataStoreEntry(root, subKey, full_subKeyPath);
+            return subKey == null ? null : new RegistryDataStoreEntry(root, subKey, fullSubKeyPath);
         }
         public static (string subKey, RegistryKey rootKey) ParseKey(string key)
         {
             foreach (var item in StringToKeyRoot)
             {
-                var rootKey = item.RegKeyName;
-                var regKey = item.RegKey;
+                var rootKeyName = item.RegKeyName;
+                var rootKey = item.RegKey;
                 // A key with no recognised root name gives one part and moves on to the next root.
-                var subKeys = key.Split(rootKey);
+                var subKeys = key.Split(rootKeyName);
                 if(subKeys.Length == 2)
                 {
-                    return (subKeys[1].Trim('\\'), regKey);
+                    return (subKeys[1].Trim('\\'), rootKey);
                 }
                 else if(subKeys.Length > 2)
                 {
                     // A root name that appears more than once splits the key into more pieces;
                     // the pieces after the first are joined with the root name again.
-                    return (StringHelper.Join(subKeys[1..], rootKey).Trim('\\'), regKey);
+                    return (StringHelper.Join(subKeys[1..], rootKeyName).Trim('\\'), rootKey);
                 }
             }
             // A key with no root name is read as a subkey of HKEY_LOCAL_MACHINE.
