@@ -122,12 +122,12 @@ public sealed class FeatureToggles : INotifyPropertyChanged, IDisposable {
             enumValue = toggleValue;
         }
         else {
-            var enumValues = (TEnum[]) Enum.GetValues(typeof(TEnum));
+            var enumValues = Enum.GetValues<TEnum>();
             // IndexOf gives -1 when the current value is not a defined member, so stepping starts
             // at index 0; the modulo wraps the last member to the first, e.g. with three members,
             // index 2 gives 3 % 3 = 0.
-            var randomStartPosition = Array.IndexOf(enumValues, property.Get()) + 1;
-            var nextOption = enumValues[randomStartPosition % enumValues.Length];
+            var nextPosition = Array.IndexOf(enumValues, property.Get()) + 1;
+            var nextOption = enumValues[nextPosition % enumValues.Length];
 
             LogHelper.Logger.LogInformation("{s} key set to {s} which is not a valid value.  Using Random data {nextOption}", registryKeyToggleName, value, nextOption);
             enumValue = nextOption;
@@ -148,7 +148,7 @@ public sealed class FeatureToggles : INotifyPropertyChanged, IDisposable {
 
     public void Dispose() {
         // Only drops the shared instance; the next Instance access builds a fresh one.
-        _instance = null!;
+        _instance = null;
     }
 
     public static void ResetEnabledFeatures(Dictionary<Feature, string?>? enabledFeatures = null) {
@@ -157,13 +157,13 @@ public sealed class FeatureToggles : INotifyPropertyChanged, IDisposable {
         ShouldReadReg = false;
         Instance.Dispose();
 
-        var editFeature = Instance.EnabledFeatures;
-        editFeature.Clear();
+        var instanceFeatures = Instance.EnabledFeatures;
+        instanceFeatures.Clear();
         if (enabledFeatures == null)
             return;
 
         foreach (var (feature, isEnabled) in enabledFeatures) {
-            editFeature[feature] = isEnabled;
+            instanceFeatures[feature] = isEnabled;
         }
     }
 
