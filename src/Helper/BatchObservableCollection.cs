@@ -43,9 +43,9 @@ namespace ElraBex.Helper
                 _suppressOnCollectionChanged = true;
                 try
                 {
-                    foreach (var num in list)
+                    foreach (var item in list)
                     {
-                        base.Add(num);
+                        base.Add(item);
                     }
                 }
                 finally
@@ -68,9 +68,9 @@ namespace ElraBex.Helper
                 {
                     // Clear's own Reset is suppressed too, leaving only the final one.
                     Clear();
-                    foreach (var num in list)
+                    foreach (var item in list)
                     {
-                        base.Add(num);
+                        base.Add(item);
                     }
                 }
                 finally
