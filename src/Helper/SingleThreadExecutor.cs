@@ -48,10 +48,10 @@ public sealed class SingleThreadExecutor : TaskScheduler, IDisposable
     /// </summary>
     public Task<Task> QueueNamedDebounce(Action<CancellationToken> action, int delayMs, string name = "<default>", Action<CancellationToken>? postAction = null)
     {
-        var action1 = AddToDelayedActions(action, name, postAction);
+        var actionInfo = AddToDelayedActions(action, name, postAction);
         // The returned outer task completes when the delay ends; the inner task is the real work,
         // or a canceled task if superseded.
-        return Task.Delay(delayMs, CancellationToken).ContinueWith(_ => RunDelayedAction(action1), CancellationToken);
+        return Task.Delay(delayMs, CancellationToken).ContinueWith(_ => RunDelayedAction(actionInfo), CancellationToken);
     }
 
     /// Run the given action if it is still in the queue. Meant to be used with `ContinueWith` as above.
@@ -91,11 +91,11 @@ public sealed class SingleThreadExecutor : TaskScheduler, IDisposable
             // Only the most recent entry with this name matters; older ones were already
             // invalidated when it was added.
             var last = _delayedActions.LastOrDefault(ai => Equals(name, ai.Name));
-            var action1 = new ActionInfo(name, action, postAction, last?.PostActions);
+            var actionInfo = new ActionInfo(name, action, postAction, last?.PostActions);
             // Invalidate before adding, so that at most one live entry per name is pending.
             last?.Invalidate();
-            _delayedActions.Add(action1);
-            return action1;
+            _delayedActions.Add(actionInfo);
+            return actionInfo;
         }
     }
 
