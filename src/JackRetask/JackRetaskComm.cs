@@ -141,8 +141,8 @@ namespace ElraBex.JackRetask
                 writer.WriteBytes(buf);
                 var ibuf = writer.DetachBuffer();
                 var result = await _module.SendCommandAsync(ibuf);
-                // Only the getters use flag 1, so only they read a reply back into Data.
-                if (result.Status == SendCommandStatus.Success && payload.KsProperty.Flags == 1)
+                // Only the getters use the Get flag, so only they read a reply back into Data.
+                if (result.Status == SendCommandStatus.Success && payload.KsProperty.Flags == (int)KsPropertyTypeEnum.KsPropertyTypeGet)
                 {
                     var reader = DataReader.FromBuffer(result.Result);
                     // Only the first 4 reply bytes are used. A shorter reply throws, and Data
@@ -168,8 +168,9 @@ namespace ElraBex.JackRetask
         public async Task<SUPPORTED_AUDIO_JACK_TYPES> GetSupportedJackTypesBitmapAsync()
         {
             CommandPayload payload = new CommandPayload();
-            // Id 0 with flag 1 requests the supported-types bitmap.
-            payload.KsProperty = new KSPROPERTY(KSPROP_SDCAEXT_UNIVERSALAUDIOJACK, 0, 1);
+            // Gets the supported-types bitmap.
+            payload.KsProperty = new KSPROPERTY(KSPROP_SDCAEXT_UNIVERSALAUDIOJACK,
+                (int)KSPROPERTY_SDCAEXT_UNIVERSALAUDIOJACK.KSPROPERTY_SDCAEXT_SUPPORTED_AUDIO_JACK_TYPES, (int)KsPropertyTypeEnum.KsPropertyTypeGet);
             await SendUniversalAudioJackPropertyCommand(payload);
             // Reads the same 4 reply bytes, viewed as the bitmap.
             return payload.Data.AudioJackRetaskSupportBitMap;
@@ -178,8 +179,9 @@ namespace ElraBex.JackRetask
         public async Task<eAudioJackType> GetJackTypeAsync()
         {
             CommandPayload payload = new CommandPayload();
-            // Id 1 with flag 1 requests the current jack type.
-            payload.KsProperty = new KSPROPERTY(KSPROP_SDCAEXT_UNIVERSALAUDIOJACK, 1, 1);
+            // Gets the current jack type.
+            payload.KsProperty = new KSPROPERTY(KSPROP_SDCAEXT_UNIVERSALAUDIOJACK,
+                (int)KSPROPERTY_SDCAEXT_UNIVERSALAUDIOJACK.KSPROPERTY_SDCAEXT_AUDIO_JACK_TYPE, (int)KsPropertyTypeEnum.KsPropertyTypeGet);
             await SendUniversalAudioJackPropertyCommand(payload);
             return payload.Data.AudioJackType;
         }
@@ -189,8 +191,9 @@ namespace ElraBex.JackRetask
             LogHelper.Logger.LogInformation("Setting driver jack type to {JackType}", jackType);
             CommandPayload payload = new CommandPayload();
             payload.Data = new ParamsUnion(jackType);
-            // Id 1 with flag 2 writes the jack type carried in Data.
-            payload.KsProperty = new KSPROPERTY(KSPROP_SDCAEXT_UNIVERSALAUDIOJACK, 1, 2);
+            // Sets the jack type carried in Data.
+            payload.KsProperty = new KSPROPERTY(KSPROP_SDCAEXT_UNIVERSALAUDIOJACK,
+                (int)KSPROPERTY_SDCAEXT_UNIVERSALAUDIOJACK.KSPROPERTY_SDCAEXT_AUDIO_JACK_TYPE, (int)KsPropertyTypeEnum.KsPropertyTypeSet);
             await SendUniversalAudioJackPropertyCommand(payload);
         }
     }

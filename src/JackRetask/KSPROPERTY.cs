@@ -76,7 +76,7 @@ namespace ElraBex.JackRetask
         public KSPROPERTY_UNIVERSALAUDIOJACK(int unused)
         {
             Guid guid = Guid.Parse("F215121A-95AA-4E50-9504-697E55E583AB");
-            KsProp = new KSPROPERTY(guid, 1, 1);
+            KsProp = new KSPROPERTY(guid, (int)KSPROPERTY_SDCAEXT_UNIVERSALAUDIOJACK.KSPROPERTY_SDCAEXT_AUDIO_JACK_TYPE, (int)KsPropertyTypeEnum.KsPropertyTypeGet);
             Params = new ParamsUnion();
         }
 
@@ -86,7 +86,7 @@ namespace ElraBex.JackRetask
         public KSPROPERTY_UNIVERSALAUDIOJACK(eAudioJackType type)
         {
             Guid guid = Guid.Parse("F215121A-95AA-4E50-9504-697E55E583AB");
-            KsProp = new KSPROPERTY(guid, 1, 2);
+            KsProp = new KSPROPERTY(guid, (int)KSPROPERTY_SDCAEXT_UNIVERSALAUDIOJACK.KSPROPERTY_SDCAEXT_AUDIO_JACK_TYPE, (int)KsPropertyTypeEnum.KsPropertyTypeSet);
             Params = new ParamsUnion(type);
         }
 
