@@ -137,10 +137,8 @@ namespace ElraBex.JackRetask
             try
             {
                 var writer = new DataWriter();
-                var buf = payload.ToByteArray();
-                writer.WriteBytes(buf);
-                var ibuf = writer.DetachBuffer();
-                var result = await _module.SendCommandAsync(ibuf);
+                writer.WriteBytes(payload.ToByteArray());
+                var result = await _module.SendCommandAsync(writer.DetachBuffer());
                 // Only the getters use the Get flag, so only they read a reply back into Data.
                 if (result.Status == SendCommandStatus.Success && payload.KsProperty.Flags == (int)KsPropertyTypeEnum.KsPropertyTypeGet)
                 {
