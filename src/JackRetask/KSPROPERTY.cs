@@ -92,11 +92,11 @@ namespace ElraBex.JackRetask
 
         public byte[] ToByteArray()
         {
-            var ksb = KsProp.ToByteArray();
-            var pmb = Params.ToByteArray();
-            var ret = new byte[ksb.Length + pmb.Length];
-            ksb.CopyTo(ret, 0);
-            pmb.CopyTo(ret, ksb.Length);
+            var property = KsProp.ToByteArray();
+            var parameters = Params.ToByteArray();
+            var ret = new byte[property.Length + parameters.Length];
+            property.CopyTo(ret, 0);
+            parameters.CopyTo(ret, property.Length);
             return ret;
         }
     }
