@@ -15,7 +15,6 @@ public static class IniHelper
     {
         // Key names are matched with ordinal, case-sensitive equality, and only the first match is
         // used when names repeat.
-        var p = section.Keys.FirstOrDefault(k => k.KeyName.Equals(keyName));
-        return p?.Value;
+        return section.Keys.FirstOrDefault(k => k.KeyName.Equals(keyName))?.Value;
     }
 }
