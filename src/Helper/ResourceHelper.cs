@@ -29,7 +29,7 @@ public static class ResourceHelper
     }
 
     /// <summary>
-    ///     Returns a creation from a resource string
+    ///     Returns a localized string from a resource
     /// </summary>
     /// <param name="resourceId">The string of the resource you want to retrieve from the default resourcefile</param>
     public static string GetString(string resourceId)
@@ -38,7 +38,7 @@ public static class ResourceHelper
     }
 
     /// <summary>
-    ///     Returns a creation from a resource string
+    ///     Returns a localized string from a resource
     /// </summary>
     /// <param name="resourceFile">The resource file to retrieve the value from.</param>
     /// <param name="resourceId">The string of the resource you want to retrieve from the default resourcefile</param>
@@ -48,7 +48,7 @@ public static class ResourceHelper
     }
 
     /// <summary>
-    ///     Creates the specified type as a string. First checks the strength for the namespace of that type
+    ///     Returns a localized string for the specified type
     /// </summary>
     /// <param name="type">The type to get the resource for.</param>
     /// <param name="resourceId">The key of the string to get.</param>
