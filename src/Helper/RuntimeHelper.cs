@@ -14,7 +14,7 @@ namespace ElraBex.Helper;
 public static class RuntimeHelper
 {
     /// <summary>
-    ///     The active PIDs that WaSAPI has reported.
+    ///     The active PIDs that WASAPI has reported.
     /// </summary>
     private static HashSet<uint> ActivePids { get; } = [];
 
@@ -49,7 +49,7 @@ public static class RuntimeHelper
             // The P/Invoke is called again on every read. With a zero length and no buffer, any
             // result other than APPMODEL_ERROR_NO_PACKAGE (15700) means a package identity exists,
             // including the buffer-too-small result.
-            return GetCurrentPackageFullName(ref length, null) != 15700L;
+            return GetCurrentPackageFullName(ref length, null) != 15700;
         }
     }
 
